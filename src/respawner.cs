@@ -1,0 +1,41 @@
+using UnityEngine;
+
+[System.Serializable]
+public class respawner : MonoBehaviour
+{
+    public Transform target;
+    public Transform replace;
+    Vector3 posBuffer;
+    Quaternion rotBuffer;
+    Vector3 scaleBuffer;
+
+    public respawner()
+    {
+
+    }
+
+    /// <summary>
+    /// Target must be set at start; its pose is stored for respawning.
+    /// </summary>
+    public virtual void Start()
+    {
+        scaleBuffer = target.localScale;
+        posBuffer = target.position;
+        rotBuffer = target.rotation;
+    }
+
+    public virtual void Update()
+    {
+        // A destroyed object compares equal to null here; the new copy becomes the target, so it
+        // respawns again when that one is destroyed.
+        if (target == null)
+        {
+            Vector3 pos = posBuffer;
+            if (replace != null)
+            {
+                target = (Transform) Instantiate(replace, pos, rotBuffer);
+                target.localScale = scaleBuffer;
+            }
+        }
+    }
+}
