@@ -75,11 +75,11 @@ public virtual void OnMouseDown()
 			{
 				if (!((Component) ((Component) ((Transform) child).gameObject.transform).GetComponent<Collider>()))
 				{
-					((Component) ((Transform) child).gameObject).gameObject.AddComponent<MeshCollider>();
+					((Transform) child).gameObject.AddComponent<MeshCollider>();
 				}
 				if (!((Component) ((Component) ((Transform) child).gameObject.transform).GetComponent<Rigidbody>()))
 				{
-					((Component) ((Transform) child).gameObject).gameObject.AddComponent<Rigidbody>();
+					((Transform) child).gameObject.AddComponent<Rigidbody>();
 				}
 				if (physicMat != null)
 				{
