@@ -34,11 +34,17 @@ public class BreakableObject : MonoBehaviour
 
     public virtual void OnCollisionEnter(Collision collision)
     {
-
+        if (collision.relativeVelocity.magnitude > durability)
+        {
+            triggerBreak();
+        }
     }
 public virtual void OnMouseDown()
     {
-
+        if (mouseClickDestroy)
+        {
+            triggerBreak();
+        }
     }
 
     public virtual void triggerBreak()

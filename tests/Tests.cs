@@ -60,6 +60,26 @@ public class Tests
     }
 
     [Fact]
+    public void BreaksOnAHitAboveDurabilityOnly()
+    {
+        crate.OnCollisionEnter(new Collision(new Vector3(3, 4, 0)));
+        Assert.Equal(0, crate.i);
+        crate.OnCollisionEnter(new Collision(new Vector3(4, 4, 0)));
+        Assert.Equal(1, crate.i);
+    }
+
+    [Fact]
+    public void BreaksOnAClickOnlyWhenSet()
+    {
+        crate.mouseClickDestroy = false;
+        crate.OnMouseDown();
+        Assert.Equal(0, crate.i);
+        crate.mouseClickDestroy = true;
+        crate.OnMouseDown();
+        Assert.Equal(1, crate.i);
+    }
+
+    [Fact]
     public void TurnsAboutItsOwnRightThenUpAxis()
     {
         crate.transform.rotation = Quaternion.identity;
