@@ -15,10 +15,7 @@ public class Program
         Play(1, "1s on");
         Play(1, "2s on");
         Play(0.25f, "respawned");
-        BreakableObject copy = spawner.target.GetComponent<BreakableObject>();
-        copy.OnCollisionEnter(new Collision(new Vector3(0, 2, 0)));
-        Play(0, "soft hit");
-        copy.OnCollisionEnter(new Collision(new Vector3(0, 9, 0)));
+        spawner.target.GetComponent<BreakableObject>().OnCollisionEnter(new Collision(new Vector3(0, 9, 0)));
         Play(0, "hard hit");
         Play(2.25f, "2.25s on");
     }

@@ -109,7 +109,6 @@ public class Transform : Component, IEnumerable
         rotation.value *= System.Numerics.Quaternion.CreateFromYawPitchRoll(e.y, e.x, e.z);
     }
 
-    // Host's side, as is Engine.
     public void SetParent(Transform parent) => parent?.children.Add(this);
 }
 
