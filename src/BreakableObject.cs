@@ -115,7 +115,7 @@ public virtual void OnMouseDown()
 			StartCoroutine_Auto(removeColliders());
 			StartCoroutine_Auto(removeRigids());
 			// With a positive delay the pieces and this object go together; otherwise only this
-			// object is removed after one second.
+			// object is removed, after its timers and at least one second.
 			if (waitForDestroy > 0)
 			{
                 yield return new WaitForSeconds(waitForDestroy);
@@ -126,7 +126,7 @@ public virtual void OnMouseDown()
 			{
 				if (waitForDestroy <= 0)
 				{
-					yield return new WaitForSeconds(1f);
+					yield return new WaitForSeconds(System.Math.Max(1f, System.Math.Max(waitForRemoveCollider, waitForRemoveRigid)));
 					Destroy(((Component) ((Transform) transform)).gameObject);
 				}
 			}

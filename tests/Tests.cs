@@ -12,8 +12,7 @@ public class Tests
     [Fact]
     public void BreaksOnceIntoScatteredPieces()
     {
-        Transform transform = crate.transform;
-        object pose = Pose(transform);
+        object pose = Pose(crate.transform);
         crate.triggerBreak();
         crate.triggerBreak();
         Assert.Equal(pose, Pose(Find("Pieces(Clone)")));
@@ -24,9 +23,9 @@ public class Tests
             Assert.All(new[] { piece.GetComponent<Rigidbody>().force, piece.GetComponent<Rigidbody>().torque }, v => Assert.InRange(v.magnitude, 1, 607));
         }
         Play(0.5f);
-        Assert.True(!transform.FindChild("object") && !crate.GetComponent<Collider>() && !crate.GetComponent<Rigidbody>() && !Find("Sparks(Clone)"));
-        Assert.False(transform.FindChild("particles").GetComponent<ParticleEmitter>().emit);
-        Assert.Equal(-999, transform.position.y);
+        Assert.True(!crate.transform.FindChild("object") && !crate.GetComponent<Collider>() && !crate.GetComponent<Rigidbody>() && !Find("Sparks(Clone)"));
+        Assert.False(crate.transform.FindChild("particles").GetComponent<ParticleEmitter>().emit);
+        Assert.Equal(-999, crate.transform.position.y);
     }
 
     [Fact]
@@ -46,17 +45,19 @@ public class Tests
         Assert.True(!copy && !crate);
     }
 
-    [Fact]
-    public void ZeroDelaysKeepThePiecesAndRemoveTheObjectAfterOneSecond()
+    [Theory]
+    [InlineData(0, 1)]
+    [InlineData(1.5f, 1.5f)]
+    public void NoDestroyDelayRemovesOnlyTheObjectAfterItsTimers(float delays, float seconds)
     {
-        crate.waitForRemoveCollider = crate.waitForRemoveRigid = 0;
+        crate.waitForRemoveCollider = crate.waitForRemoveRigid = delays;
         crate.waitForDestroy = -1;
         crate.triggerBreak();
-        Play(0.75f);
+        Play(seconds - 0.25f);
         Assert.True(crate);
         Play(0.25f);
         Assert.True(!crate);
-        Assert.Equal((3, 3), Parts());
+        Assert.Equal(delays > 0 ? (0, 0) : (3, 3), Parts());
     }
 
     [Fact]
