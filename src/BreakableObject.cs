@@ -102,12 +102,9 @@ public virtual void OnMouseDown()
             // The object is moved 1000 units down rather than destroyed, since destroying it would
             // stop the coroutines started below.
             float loweredY = ((Transform) transform).position.y - 1000;
-			Transform tmp = ((Transform) transform);
 			Vector3 position = ((Transform) transform).position;
-			float value = loweredY;
-			position.y = value;
-			Vector3 newPosition;
-			tmp.position = newPosition = position;
+			position.y = loweredY;
+			((Transform) transform).position = position;
 			if (((Transform) transform).FindChild("particles") != null)
 			{
 				((Component) ((Transform) transform).FindChild("particles")).GetComponent<ParticleEmitter>().emit = false;

@@ -30,10 +30,9 @@ public class respawner : MonoBehaviour
         // respawns again when that one is destroyed.
         if (target == null)
         {
-            Vector3 pos = posBuffer;
             if (replace != null)
             {
-                target = (Transform) Instantiate(replace, pos, rotBuffer);
+                target = Instantiate(replace, posBuffer, rotBuffer);
                 target.localScale = scaleBuffer;
             }
         }
