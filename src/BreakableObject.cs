@@ -70,34 +70,34 @@ public virtual void OnMouseDown()
 			broken = true;
 			if (breakParticles != null)
 			{
-                ParticleSystem ps = (ParticleSystem) Instantiate(breakParticles, ((Transform) transform).position, ((Transform) transform).rotation);
+                ParticleSystem ps = Instantiate(breakParticles, ((Transform) transform).position, ((Transform) transform).rotation);
 				// The effect removes itself once its duration has played.
 				Destroy(((Component) ps).gameObject, ps.duration);
 			}
-			fragmentd = (Transform) Instantiate(fragments, ((Transform) transform).position, ((Transform) transform).rotation);
+			fragmentd = Instantiate(fragments, ((Transform) transform).position, ((Transform) transform).rotation);
 			// Pieces take this object's scale so they match its size.
 			fragmentd.localScale = ((Transform) transform).localScale;
             foreach (Transform child in (Transform) fragmentd.FindChild("fragments"))
 			{
-				if (!((Component) ((Component) ((Transform) child).gameObject.transform).GetComponent<Collider>()))
+				if (!child.GetComponent<Collider>())
 				{
-					((Transform) child).gameObject.AddComponent<MeshCollider>();
+					child.gameObject.AddComponent<MeshCollider>();
 				}
-				if (!((Component) ((Component) ((Transform) child).gameObject.transform).GetComponent<Rigidbody>()))
+				if (!child.GetComponent<Rigidbody>())
 				{
-					((Transform) child).gameObject.AddComponent<Rigidbody>();
+					child.gameObject.AddComponent<Rigidbody>();
 				}
 				if (physicMat != null)
 				{
-					((Transform) child).gameObject.GetComponent<Collider>().material = physicMat;
+					child.gameObject.GetComponent<Collider>().material = physicMat;
 				}
-				((Component) child).GetComponent<Rigidbody>().AddForce(Random.Range(-explosiveForce, explosiveForce), Random.Range(-explosiveForce, explosiveForce), Random.Range(-explosiveForce, explosiveForce));
-				((Component) child).GetComponent<Rigidbody>().AddTorque(Random.Range(-explosiveForce, explosiveForce), Random.Range(-explosiveForce, explosiveForce), Random.Range(-explosiveForce, explosiveForce));
+				child.GetComponent<Rigidbody>().AddForce(Random.Range(-explosiveForce, explosiveForce), Random.Range(-explosiveForce, explosiveForce), Random.Range(-explosiveForce, explosiveForce));
+				child.GetComponent<Rigidbody>().AddTorque(Random.Range(-explosiveForce, explosiveForce), Random.Range(-explosiveForce, explosiveForce), Random.Range(-explosiveForce, explosiveForce));
 			}
 			// Pieces are made convex in a second pass, after every child has a collider and body.
 			foreach (Transform child in (Transform) fragmentd.FindChild("fragments"))
 			{
-				((Component) child).GetComponent<MeshCollider>().convex = true;
+				child.GetComponent<MeshCollider>().convex = true;
 			}
             // The object is moved 1000 units down rather than destroyed, since destroying it would
             // stop the coroutines started below.
