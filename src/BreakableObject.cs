@@ -121,11 +121,8 @@ public virtual void OnMouseDown()
 			}
 			else
 			{
-				if (waitForDestroy <= 0)
-				{
-					yield return new WaitForSeconds(System.Math.Max(1f, System.Math.Max(waitForRemoveCollider, waitForRemoveRigid)));
-					Destroy(((Component) ((Transform) transform)).gameObject);
-				}
+				yield return new WaitForSeconds(System.Math.Max(1f, System.Math.Max(waitForRemoveCollider, waitForRemoveRigid)));
+				Destroy(((Component) ((Transform) transform)).gameObject);
 			}
 		}
 	}
